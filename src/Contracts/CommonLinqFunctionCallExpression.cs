@@ -1,0 +1,7 @@
+using BuildingBlocks.CommonLinq.Abstractions;
+
+namespace BuildingBlocks.CommonLinq.Contracts;
+
+public partial class CommonLinqFunctionCallExpression : AbstractCommonLinqExpression, IHasCommonLinqFunctionCallExpression
+{
+}

@@ -1,0 +1,8 @@
+namespace BuildingBlocks.CommonLinq.Contracts;
+
+/// <summary>
+/// CommonLinq JOIN 契约
+/// </summary>
+public sealed partial class CommonLinqQueryDatasetTransformDefinitionJoin
+{
+}

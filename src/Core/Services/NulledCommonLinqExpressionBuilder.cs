@@ -1,0 +1,145 @@
+using BuildingBlocks.CommonLinq.Abstractions;
+using BuildingBlocks.CommonLinq.Contracts;
+using Microsoft.Extensions.DependencyInjection;
+using System.Linq.Expressions;
+
+namespace BuildingBlocks.CommonLinq.Core.Services;
+
+public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
+{
+    public virtual async Task<Expression> BuildExprFormulaAsync(string formula, ICommonLinqExpressionBuilderContext context, CancellationToken cancellationToken)
+    {
+        return await new CommonLinqExpression
+        {
+            ExprCustomRule = new()
+            {
+                Op = "formula_string",
+                Type = "formula_string",
+                Value = formula
+            }
+        }.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
+    }
+
+    public virtual async Task<Expression> BuildExprPredicateAsync(string predicate, ICommonLinqExpressionBuilderContext context, CancellationToken cancellationToken)
+    {
+        return await new CommonLinqExpression
+        {
+            ExprCustomRule = new()
+            {
+                Op = "predicate_string",
+                Type = "predicate_string",
+                Value = predicate
+            }
+        }.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
+    }
+
+    public virtual async Task<Expression> BuildExprParamAsync(string expr, ICommonLinqExpressionBuilderContext context, CancellationToken cancellationToken)
+    {
+        if (string.IsNullOrEmpty(expr))
+        {
+            throw new ArgumentNullException(nameof(expr), "while BuildExprParamAsync");
+        }
+
+        //auto append default parameter when arg is not specify
+        //e.g. "property1" -> "$.property1"" (default parameter is $, the first parameter in context)
+        //e.g. "property1.property2" -> "$.property1.property2"" 
+        //e.g. "static" -> "static"
+
+        var isPrefixConstant = context.TryGetConstant(expr.Split('.')[0], out var _);
+        var isPrefixParameter = context.TryGetParameter(expr.Split('.')[0], out var _);
+        if (!isPrefixConstant && !isPrefixParameter)
+        {
+            //no parameter prefix found in expression, append default parameter $
+            if (context.TryGetParameter(string.Empty, out var defaultParameter))
+            {
+                expr = $"{defaultParameter.Name}.{expr}";
+            }
+        }
+
+        var exprSplitted = expr.Split('.');
+        var exprParamName = exprSplitted[0];
+
+        //parameterAccess via args
+        if (expr.Contains('.'))
+        {
+            var ExprParamClrTypeParameterValues = exprSplitted.Skip(1).ToArray();
+            if (context.TryGetSource(exprParamName, out var ExprParamClrTypeSource))
+            {
+                //clr runtime type formated as $.<propertyName>
+                return ExprParamClrTypeParameterValues
+                    .Aggregate(ExprParamClrTypeSource, Expression.Property);
+            }
+
+            //static class access
+            Expression? ExprParamClrTypeSourceStaticClass = exprParamName.ToLower() switch
+            {
+                "datetime" => ExprParamClrTypeParameterValues[0].StaticProperty<DateTime>(),
+                "dateonly" => ExprParamClrTypeParameterValues[0].StaticProperty<DateOnly>(),
+                "datetimeoffset" => ExprParamClrTypeParameterValues[0].StaticProperty<DateTimeOffset>(),
+                "int" => ExprParamClrTypeParameterValues[0].StaticProperty<int>(),
+                "long" => ExprParamClrTypeParameterValues[0].StaticProperty<long>(),
+                "decimal" => ExprParamClrTypeParameterValues[0].StaticProperty<decimal>(),
+                "string" => ExprParamClrTypeParameterValues[0].StaticProperty<string>(),
+                "math" => ExprParamClrTypeParameterValues.Length == 1
+                ? ExprParamClrTypeParameterValues[0].ToLower() switch
+                {
+                    "pi" => Expression.Constant(Math.PI),
+                    "e" => Expression.Constant(Math.E),
+                    "tau" => Expression.Constant(2.0 * Math.PI),
+                    _ => null!
+                }
+                : null,
+                _ => null!
+            };
+            if (ExprParamClrTypeSourceStaticClass is not null)
+            {
+                return ExprParamClrTypeParameterValues
+                   .Skip(1).Aggregate(ExprParamClrTypeSourceStaticClass, Expression.Property);
+            }
+        }
+        else
+        {
+            if (context.TryGetSource(expr, out var ExprParamClrSource))
+            {
+                return ExprParamClrSource;
+            }
+        }
+        throw new ArgumentNullException(nameof(expr), "not resolved expr: " + expr);
+    }
+
+    public virtual Expression BuildExprDecimal(string expr) => Expression.Constant(decimal.Parse(expr));
+    public virtual Expression BuildExprDatetime(string expr) => Expression.Constant(DateTime.Parse(expr));
+    public virtual Expression BuildExprDatetimeoffset(string expr) => Expression.Constant(DateTimeOffset.Parse(expr));
+    public virtual Expression BuildExprTimespan(string expr) => Expression.Constant(TimeSpan.Parse(expr));
+    public virtual Expression BuildExprGuid(string expr) => Expression.Constant(Guid.Parse(expr));
+    public virtual Expression BuildExprCharValue(string? expr) => Expression.Constant(string.IsNullOrEmpty(expr) ? null : expr[0]);
+    public virtual Expression BuildExprChar(string expr) => Expression.Constant(expr[0]);
+    public virtual Expression BuildExprGuidValue(string? expr) => Expression.Constant(!string.IsNullOrEmpty(expr) ? Guid.Parse(expr) : default(Guid?));
+    public virtual Expression BuildExprTimespanValue(string? expr) => Expression.Constant(!string.IsNullOrEmpty(expr) ? TimeSpan.Parse(expr) : default(TimeSpan?));
+    public virtual Expression BuildExprDatetimeoffsetValue(string? expr) => Expression.Constant(!string.IsNullOrEmpty(expr) ? DateTimeOffset.Parse(expr) : default(DateTimeOffset?));
+    public virtual Expression BuildExprDatetimeValue(string? expr) => Expression.Constant(!string.IsNullOrEmpty(expr) ? DateTime.Parse(expr) : default(DateTime?));
+    public virtual Expression BuildExprDecimalValue(string? expr) => Expression.Constant(!string.IsNullOrEmpty(expr) ? decimal.Parse(expr) : default(decimal?));
+    public virtual Expression BuildExprTyped<T>(T expr) where T : notnull => Expression.Constant(expr);
+
+    public virtual async Task<Expression> BuildExpressionRuleAsync(ICommonLinqExpressionBuilderContext context, IHasCommonLinqExpressionCustomRule rule, CancellationToken cancellationToken)
+    {
+        var ruleBuilders = context.Services.GetServices<ICommonLinqExpressionCustomRuleBuilderService>().Where(f => f.CanBuildExpression(context, rule));
+        foreach (var ruleBuilder in ruleBuilders)
+        {
+            var exprBuilded = await ruleBuilder.BuildExpressionAsync(context, rule, cancellationToken).ConfigureAwait(false);
+            if (exprBuilded is not null)
+            {
+                return exprBuilded;
+            }
+        }
+        switch (rule.Op)
+        {
+            case "parameterAccess":
+                {
+                    return await BuildExprParamAsync(rule.Value, context, cancellationToken).ConfigureAwait(false);
+                }
+        }
+
+        throw new NotImplementedException($"Expression Rule Builder faild to build Op: {rule.Op} Type: {rule.Type}, Value: {rule.Value}");
+    }
+}
