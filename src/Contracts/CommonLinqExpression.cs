@@ -95,9 +95,9 @@ public sealed class CommonLinqExpression : AbstractCommonLinqExpression, IHasCom
         // finally to the ValueCase switch, which may return null.
         if (value_ is IHasCommonLinqExpressionCustomRule customRule)
         {
-            // Filtered against ICommonLinqExpressionCustomRuleBuilder registrations, lazily as in
+            // Filtered against ICommonLinqExpressionCustomRuleBuilderService registrations, lazily as in
             // the operation branch.
-            var srvs = context.Services.GetServices<ICommonLinqExpressionCustomRuleBuilder>().Where(s => s.CanBuildExpression(context, customRule));
+            var srvs = context.Services.GetServices<ICommonLinqExpressionCustomRuleBuilderService>().Where(s => s.CanBuildExpression(context, customRule));
             foreach (var srv in srvs)
             {
                 try

@@ -1,6 +1,7 @@
 using BuildingBlocks.CommonLinq.Abstractions;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
+using Type = System.Type;
 
 namespace BuildingBlocks.CommonLinq.Contracts;
 

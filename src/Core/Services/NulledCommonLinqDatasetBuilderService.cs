@@ -51,7 +51,7 @@ public class NulledCommonLinqDatasetBuilderService(IServiceProvider sp, ILogger<
         }
 
 
-        ICommonLinqExpressionBuilderContext context = new CommonLinqExpressionBuilderContext(_sp, args, argsExpression);
+        ICommonLinqExpressionBuilderContext context = new CommonLinqExpressionBuilderContext(_sp, args, argsExpression, null!, null!);
         return Task.FromResult(context);
     }
 

@@ -82,7 +82,7 @@ public class CommonLinqMethodCallAggSQLExpressionBuilderService : AbstractCommon
 
         // If no overload accepts the prepared double? sequence, the build fails here instead of at
         // query execution.
-        var call = BuildBestCall(func, [source]) ?? throw NoOverloadException(args.Method, [source]);
+        var call = BuildBestCall(func, [source], null) ?? throw NoOverloadException(args.Method, [source]);
 
         return call;
     }

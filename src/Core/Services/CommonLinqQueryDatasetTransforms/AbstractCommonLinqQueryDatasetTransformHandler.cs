@@ -56,7 +56,7 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
     /// lambdas, or the Func arguments when the result is an Expression&lt;Func&lt;...&gt;&gt;
     /// value.
     /// </summary>
-    protected static async Task<(Expression? exp, Type[] reprs)> GetOrConvertToLambdaExpressionAsync(CommonLinqExpression commonLinqExpr, ICommonLinqExpressionBuilderContext context, Expression currentBody, Func<Type, Type>? convert = default, CancellationToken cancellationToken = default)
+    protected static async Task<(Expression? lambda, Type[] lambdaTypeArgs)> GetOrConvertToLambdaExpressionAsync(CommonLinqExpression commonLinqExpr, ICommonLinqExpressionBuilderContext context, Expression currentBody, Func<Type, Type>? convert = default, CancellationToken cancellationToken = default)
     {
         Expression? lambdaExpression = default;
         Type[] reprs = [];

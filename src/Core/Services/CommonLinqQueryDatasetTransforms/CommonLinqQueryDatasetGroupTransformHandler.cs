@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using BuildingBlocks.CommonLinq.Contracts;
 using BuildingBlocks.CommonLinq.Abstractions;
-using BuildingBlocks.CommonLinq.Core.Services.CommonLinqExpressionBuilder;
 using Google.Protobuf.Collections;
 
 namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqQueryDatasetTransforms;

@@ -23,7 +23,7 @@ public class CommonLinqQueryDatasetProjectTransformHandler : AbstractCommonLinqQ
             new CommonLinqExpression { ExprInitObj = projection },
             context,
             currentExpression.ExpressionCurrentBody,
-            ct: cancellationToken).ConfigureAwait(false);
+            cancellationToken: cancellationToken).ConfigureAwait(false);
 
         var selector = buildProjection.lambda
             ?? throw new InvalidOperationException("Failed to build member expression");

@@ -18,7 +18,7 @@ public class CommonLinqQueryDatasetUnwindTransformHandler : AbstractCommonLinqQu
 
         // unwind expression is lambda (e.g. x => x.Items, x => new { ... })
         var (memberBodyExpression, memberTypes) =
-            await GetOrConvertToLambdaExpressionAsync(transformDefinition.Unwind.GetRequiredCommonLinqExpression(), context, currentExpression.ExpressionCurrentBody, parameter: null, cancellationToken: cancellationToken)
+            await GetOrConvertToLambdaExpressionAsync(transformDefinition.Unwind.GetRequiredCommonLinqExpression(), context, currentExpression.ExpressionCurrentBody, convert: null, cancellationToken: cancellationToken)
             .ConfigureAwait(false);
 
         // A null body would otherwise surface later as an opaque failure inside Expression.Call,

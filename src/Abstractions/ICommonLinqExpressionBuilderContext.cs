@@ -1,0 +1,21 @@
+using System.Linq.Expressions;
+
+namespace BuildingBlocks.CommonLinq.Abstractions;
+
+/// <summary>
+/// What one build sees: the services, the rule builder, the parameters and constants by name, and
+/// the types it may resolve or generate.
+/// </summary>
+public interface ICommonLinqExpressionBuilderContext
+{
+    IServiceProvider Services { get; }
+    ICommonLinqExpressionBuilder RuleBuilder { get; }
+    IReadOnlyList<ParameterExpression> UsedParametersExpression { get; }
+    Type RestrictTargetOutputType { get; }
+    IDisposable PushParameter(ParameterExpression parameter);
+    bool TryGetSource(string v, out Expression parameter);
+    bool TryGetParameter(string v, out ParameterExpression parameter);
+    bool TryGetConstant(string v, out Expression constant);
+    bool TryGetType(string typeName, out Type type);
+    Task<Type> GenerateTypeAsync(string nameHint, IEnumerable<(string, Type)> fieldsTypes, CancellationToken cancellationToken);
+}
