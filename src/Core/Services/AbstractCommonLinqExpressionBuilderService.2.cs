@@ -87,6 +87,7 @@ namespace BuildingBlocks.CommonLinq.Core.Services
                 typeof(long), typeof(long?),
                 typeof(ulong), typeof(ulong?),
                 typeof(float), typeof(float?),
+                typeof(double), typeof(double?),
                 typeof(decimal), typeof(decimal?)
             };
 
@@ -282,11 +283,12 @@ namespace BuildingBlocks.CommonLinq.Core.Services
         {
             // A caller-supplied targetMergeType is used without change. Otherwise the type of the
             // first expression is the starting point, so the list must contain at least one
-            // expression or expressions[0] throws.
+            // expression or expressions[0] throws. Operands of mixed types are widened to the
+            // widest type among them, e.g. int and double give double.
             if (targetMergeType == null)
             {
                 targetMergeType = expressions[0].Type;
-                if (expressions.All(f => f.Type == expressions[0].Type))
+                if (!expressions.All(f => f.Type == expressions[0].Type))
                 {
                     if (expressions.Any(f => f.Type == typeof(double?)))
                         targetMergeType = typeof(double?);
@@ -351,8 +353,10 @@ namespace BuildingBlocks.CommonLinq.Core.Services
             score = 0;
 
             // An assignable argument is passed through unchanged at the lowest cost, 0. The early
-            // return means no Convert node is added for reference or identity matches.
-            if (targetType.IsAssignableFrom(argument.Type))
+            // return means no Convert node is added for reference or identity matches. Lifting T
+            // to Nullable<T> also counts as assignable to reflection, so it is left to the cost-1
+            // branch below, which adds the Convert that Expression.Call and friends need.
+            if (targetType.IsAssignableFrom(argument.Type) && Nullable.GetUnderlyingType(targetType) != argument.Type)
                 return true;
 
             // Cost 1 covers lifting T to Nullable<T>, for example int to int?. Cost 2 covers the

@@ -7,6 +7,9 @@ namespace BuildingBlocks.CommonLinq.Core.Services;
 
 public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
 {
+    // The static classes BuildExprParamAsync resolves; their names are never given the default parameter.
+    private static readonly string[] StaticClassNames = ["datetime", "dateonly", "datetimeoffset", "int", "long", "decimal", "string", "math"];
+
     public virtual async Task<Expression> BuildExprFormulaAsync(string formula, ICommonLinqExpressionBuilderContext context, CancellationToken cancellationToken)
     {
         return await new CommonLinqExpression
@@ -47,7 +50,7 @@ public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
 
         var isPrefixConstant = context.TryGetConstant(expr.Split('.')[0], out var _);
         var isPrefixParameter = context.TryGetParameter(expr.Split('.')[0], out var _);
-        if (!isPrefixConstant && !isPrefixParameter)
+        if (!isPrefixConstant && !isPrefixParameter && !StaticClassNames.Contains(expr.Split('.')[0].ToLower()))
         {
             //no parameter prefix found in expression, append default parameter $
             if (context.TryGetParameter(string.Empty, out var defaultParameter))

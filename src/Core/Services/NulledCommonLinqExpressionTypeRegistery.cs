@@ -107,9 +107,41 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
             $"RuntimeType{Interlocked.Increment(ref runtimeTypeCounter)}",
             TypeAttributes.Public);
 
+        // Equals and GetHashCode compare every property's value, so two rows or keys of the same
+        // shape and content are equal, as GroupBy, DistinctBy and Union need in memory.
+        var overrideAttributes = MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig;
+        var equalsIl = runtimeType.DefineMethod(nameof(Equals), overrideAttributes, typeof(bool), [typeof(object)]).GetILGenerator();
+        var hashIl = runtimeType.DefineMethod(nameof(GetHashCode), overrideAttributes, typeof(int), Type.EmptyTypes).GetILGenerator();
+        var other = equalsIl.DeclareLocal(runtimeType);
+        var notEqual = equalsIl.DefineLabel();
+        equalsIl.Emit(OpCodes.Ldarg_1);
+        equalsIl.Emit(OpCodes.Isinst, runtimeType);
+        equalsIl.Emit(OpCodes.Stloc, other);
+        equalsIl.Emit(OpCodes.Ldloc, other);
+        equalsIl.Emit(OpCodes.Brfalse, notEqual);
+        hashIl.Emit(OpCodes.Ldc_I4_0);
+
         foreach (var property in properties)
         {
             var backingField = runtimeType.DefineField("_" + property.PropertyName, property.PropertyType, FieldAttributes.Private);
+
+            // EqualityComparer<T>.Default.Equals(_p, other._p), and hash = hash * 31 + its hash.
+            var comparer = typeof(EqualityComparer<>).MakeGenericType(property.PropertyType);
+            var comparerDefault = comparer.GetProperty(nameof(EqualityComparer<object>.Default))!.GetMethod!;
+            equalsIl.Emit(OpCodes.Call, comparerDefault);
+            equalsIl.Emit(OpCodes.Ldarg_0);
+            equalsIl.Emit(OpCodes.Ldfld, backingField);
+            equalsIl.Emit(OpCodes.Ldloc, other);
+            equalsIl.Emit(OpCodes.Ldfld, backingField);
+            equalsIl.Emit(OpCodes.Callvirt, comparer.GetMethod(nameof(Equals), [property.PropertyType, property.PropertyType])!);
+            equalsIl.Emit(OpCodes.Brfalse, notEqual);
+            hashIl.Emit(OpCodes.Ldc_I4, 31);
+            hashIl.Emit(OpCodes.Mul);
+            hashIl.Emit(OpCodes.Call, comparerDefault);
+            hashIl.Emit(OpCodes.Ldarg_0);
+            hashIl.Emit(OpCodes.Ldfld, backingField);
+            hashIl.Emit(OpCodes.Callvirt, comparer.GetMethod(nameof(GetHashCode), [property.PropertyType])!);
+            hashIl.Emit(OpCodes.Add);
             var propertyBuilder = runtimeType.DefineProperty(property.PropertyName, PropertyAttributes.None, property.PropertyType, parameterTypes: null);
 
             var getAccessor = runtimeType.DefineMethod(
@@ -138,6 +170,13 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
             propertyBuilder.SetGetMethod(getAccessor);
             propertyBuilder.SetSetMethod(setAccessor);
         }
+
+        equalsIl.Emit(OpCodes.Ldc_I4_1);
+        equalsIl.Emit(OpCodes.Ret);
+        equalsIl.MarkLabel(notEqual);
+        equalsIl.Emit(OpCodes.Ldc_I4_0);
+        equalsIl.Emit(OpCodes.Ret);
+        hashIl.Emit(OpCodes.Ret);
 
         return runtimeType.CreateType()!;
     }

@@ -59,13 +59,16 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqExpressionOperations
 
 				Expression first = exprRules.First();
 				// Operators fold left to right, so "-" over [10, 3, 2] gives (10 - 3) - 2 = 5; +,
-				// * and - use checked arithmetic and throw on overflow.
+				// * and - use checked arithmetic and throw on overflow. Expression.Power takes only
+				// double, so "^" runs in double (double? for nullable operands) and converts back.
+				Type powerType = Nullable.GetUnderlyingType(first.Type) is null ? typeof(double) : typeof(double?);
 				return op switch
 				{
 					"+" => exprRules.Skip(1).Aggregate(first, Expression.AddChecked),
 					"*" => exprRules.Skip(1).Aggregate(first, Expression.MultiplyChecked),
 					"-" => exprRules.Skip(1).Aggregate(first, Expression.SubtractChecked),
-					"^" => exprRules.Skip(1).Aggregate(first, Expression.Power),
+					"^" => Expression.Convert(exprRules.Skip(1).Aggregate((Expression)Expression.Convert(first, powerType),
+						(power, exponent) => Expression.Power(power, Expression.Convert(exponent, powerType))), first.Type),
 					"/" => exprRules.Count == 2 ? Expression.Condition(Expression.Equal(exprRules[1], zero), zero, Expression.Divide(first, exprRules[1])) :
 						Expression.Condition(
 							exprRules.Skip(3).Aggregate(

@@ -30,9 +30,9 @@ public class CommonLinqQueryDatasetJoinTransformHandler : AbstractCommonLinqQuer
         var joinedExpression = joined.ExpressionCurrentBody;
 
         var leftParameter = Expression.Parameter(elementType, "l");
-        // The left parameter stays pushed while both key expressions are built. So the right key
-        // is resolved against the same context scope, and only the lambda wrapping (l or r) tells
-        // the two keys apart.
+        // The left parameter stays pushed while the left key is built, and the right parameter is
+        // pushed over it while the right key is built, so a bare field name in each key resolves
+        // against its own side.
         using var _ = context.PushParameter(leftParameter);
 
         var leftKeyExpression = await join.Left.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
@@ -40,7 +40,9 @@ public class CommonLinqQueryDatasetJoinTransformHandler : AbstractCommonLinqQuer
 
         var rightParameter = Expression.Parameter(joined.ElementType, "r");
 
-        var rightKeyExpression = await join.Right.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
+        Expression rightKeyExpression;
+        using (context.PushParameter(rightParameter))
+            rightKeyExpression = await join.Right.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
         var rightKey = Expression.Lambda(rightKeyExpression, rightParameter);
 
         // The field list is computed once and drives both the generated row type and the bindings,
@@ -255,9 +257,9 @@ public class CommonLinqQueryDatasetJoinTransformHandler : AbstractCommonLinqQuer
                 : MakeUnique(property.Name, taken);
 
             var type = property.PropertyType;
-            // In a left join a missing match gives null, so non-nullable value columns are
-            // widened, for example int to int?.
-            if (join.Kind == CommonLinqQueryDatasetTransformDefinitionJoinType.Left
+            // Every kind but Inner takes the left-join path, where a missing match gives null, so
+            // non-nullable value columns are widened, for example int to int?.
+            if (join.Kind != CommonLinqQueryDatasetTransformDefinitionJoinType.Inner
                 && type.IsValueType && Nullable.GetUnderlyingType(type) is null)
             {
                 type = typeof(Nullable<>).MakeGenericType(type);
