@@ -50,7 +50,8 @@ public static class TestSupport
 
     /// <summary>
     /// A context built as NulledCommonLinqDatasetBuilderService builds one: the parameter x of
-    /// Person, and the constants list (a List of int) and limit (an int).
+    /// Person, and the constants list (a List of int), query (an IQueryable of int), people (a
+    /// List of Person) and limit (an int).
     /// </summary>
     public static (ICommonLinqExpressionBuilderContext Context, ParameterExpression X) Context(IServiceProvider? services = null)
     {
@@ -58,6 +59,8 @@ public static class TestSupport
         var constants = new Dictionary<string, Expression>
         {
             ["list"] = Expression.Constant(new List<int> { 5, 10, 15 }),
+            ["query"] = Expression.Constant(new[] { 4, 9, 16 }.AsQueryable(), typeof(IQueryable<int>)),
+            ["people"] = Expression.Constant(new List<Person> { Ann }),
             ["limit"] = Expression.Constant(20),
         };
         return (new CommonLinqExpressionBuilderContext(services ?? Services(), new() { ["x"] = x }, constants, null!, null!), x);
@@ -73,6 +76,7 @@ public static class TestSupport
 
     public static CommonLinqExpression Param(string path) => new() { ExprParam = path };
     public static CommonLinqExpression Int(int value) => new() { ExprInt32 = value };
+    public static CommonLinqExpression Str(string value) => new() { ExprString = value };
 
     public static CommonLinqExpression Op(string op, params CommonLinqExpression[] rules) =>
         CommonLinqExpressionBuilder.CreateRuleSetOperationForExprRules(op, rules);
