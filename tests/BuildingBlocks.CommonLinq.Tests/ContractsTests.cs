@@ -21,7 +21,7 @@ public class ContractsTests
                 },
             },
             CommonLinqExpressionBuilder.CreateMethodCallLambdaExpression("ANY", "Numbers",
-                CommonLinqExpressionBuilder.CreateLambdaExpressionInstance("n", Op(">", Param("n"), new() { ExprDouble = 2.5 }))));
+                CommonLinqExpressionBuilder.CreateLambdaExpressionInstance("n", Op(">", Param("n"), Dbl(2.5)))));
         var dataset = new CommonLinqQueryDatasetDefinition { Id = "people", Source = new() { FromSource = "x" } };
         dataset.Transforms.Add(new CommonLinqQueryDatasetTransformDefinition { Filter = filter });
         dataset.Transforms.Add(new CommonLinqQueryDatasetTransformDefinition { Page = new() { Skip = 1, Take = 2 } });

@@ -52,7 +52,7 @@ public class ExpressionTests
             (new() { ExprBool = true }, true), (new() { ExprByte = 300 }, (byte)44), (new() { ExprSbyte = -2 }, (sbyte)-2),
             (new() { ExprShort = 7 }, (short)7), (new() { ExprUshort = 8 }, (ushort)8), (new() { ExprUint32 = 9 }, 9u),
             (new() { ExprInt64 = -10 }, -10L), (new() { ExprUint64 = 11 }, 11UL), (new() { ExprFloat = 1.5f }, 1.5f),
-            (new() { ExprDouble = 2.5 }, 2.5), (new() { ExprDecimal = "3.25" }, 3.25m), (new() { ExprChar = "yz" }, 'y'),
+            (Dbl(2.5), 2.5), (new() { ExprDecimal = "3.25" }, 3.25m), (new() { ExprChar = "yz" }, 'y'),
             (new() { ExprString = "s" }, "s"), (new() { ExprDatetime = "2024-02-29T10:00:00" }, new DateTime(2024, 2, 29, 10, 0, 0)),
             (new() { ExprDatetimeoffset = "2024-02-29T10:00:00+02:00" }, new DateTimeOffset(2024, 2, 29, 10, 0, 0, TimeSpan.FromHours(2))),
             (new() { ExprTimespan = "01:02:03" }, new TimeSpan(1, 2, 3)),
@@ -70,7 +70,7 @@ public class ExpressionTests
     public async Task OperationsBuildForEveryPayloadShape()
     {
         Assert.Equal(35, await EvalAsync(Op("+", Param("Age"), Int(5))));
-        Assert.Equal(7.0, await EvalAsync(Op("*", Int(2), new() { ExprDouble = 3.5 })));
+        Assert.Equal(7.0, await EvalAsync(Op("*", Int(2), Dbl(3.5))));
         Assert.Equal(5_000_000_030L, await EvalAsync(Op("+", Param("Age"), Param("Big"))));
         Assert.Equal(1.25m, await EvalAsync(Op("/", Param("Price"), Int(2))));
         Assert.Equal(1024, await EvalAsync(Op("^", Int(2), Int(10))));
@@ -113,7 +113,7 @@ public class ExpressionTests
     public async Task FunctionCallsReachMathDecimalStringAndDateTime()
     {
         Assert.Equal(3, await EvalAsync(Func("ABS", Int(-3))));
-        Assert.Equal(2.6, await EvalAsync(Func("MATH.ROUND", new() { ExprDouble = 2.567 }, Int(1))));
+        Assert.Equal(2.6, await EvalAsync(Func("MATH.ROUND", Dbl(2.567), Int(1))));
         Assert.Equal(2m, await EvalAsync(Func("DECIMAL.FLOOR", Param("Price"))));
         Assert.Equal(7.5m, await EvalAsync(Func("decimal.multiply", Param("Price"), new() { ExprDecimal = "3" })));
         Assert.Equal("Ann!", await EvalAsync(Func("CONCAT", Param("Name"), Str("!"))));

@@ -77,6 +77,7 @@ public static class TestSupport
     public static CommonLinqExpression Param(string path) => new() { ExprParam = path };
     public static CommonLinqExpression Int(int value) => new() { ExprInt32 = value };
     public static CommonLinqExpression Str(string value) => new() { ExprString = value };
+    public static CommonLinqExpression Dbl(double value) => new() { ExprDouble = value };
 
     public static CommonLinqExpression Op(string op, params CommonLinqExpression[] rules) =>
         CommonLinqExpressionBuilder.CreateRuleSetOperationForExprRules(op, rules);
