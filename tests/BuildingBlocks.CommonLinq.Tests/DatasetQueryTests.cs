@@ -132,8 +132,9 @@ public class DatasetQueryTests
     {
         Assert.Equal([1, 2, 3, 4, 5], await IdsAsync(Request(Dataset("main", FromOrders))));
 
-        var fromArg = Request(Dataset("main", new() { FromSource = "extra" }, AmountAbove(0)));
-        fromArg.Args["extra"] = CommonLinqWrappedAny.Pack(new List<Order> { new() { Id = 8, Amount = 1 }, new() { Id = 9 } });
+        var fromArg = Request(Dataset("main", new() { FromSource = "extra" }, Filter(Op(">", Param("Amount"), Param("min")))));
+        fromArg.Args["extra"] = CommonLinqWrappedAny.Pack(new List<Order> { new() { Id = 8, Amount = 1.5m }, new() { Id = 9, Amount = 1 } });
+        fromArg.Args["min"] = CommonLinqWrappedAny.Pack(1m);
         Assert.Equal([8], await IdsAsync(fromArg));
 
         var chained = Request(
