@@ -156,7 +156,7 @@ public class DatasetQueryTests
         var request = Request(
             Dataset("big", FromOrders, AmountAbove(15), Sort(("Id", true))),
             Dataset("small", FromOrders, Filter(Op("<", Param("Amount"), Int(15)))));
-        Assert.Equal([5, 1], (await IdsAsync(request)).Order().Reverse());
+        Assert.Equal([1, 5], await IdsAsync(request));
         request.DatasetOptions.OutputDatasetId = "big";
         Assert.Equal([4, 3, 2], await IdsAsync(request));
         request.DatasetOptions.OutputDatasetTransformResult = 0;
