@@ -77,4 +77,19 @@ public class ExpressionRuleTests
         await Assert.ThrowsAsync<NotImplementedException>(() => EvalAsync(Func("DECIMAL.ROUND", Dbl(2.5))));
         await Assert.ThrowsAsync<NotImplementedException>(() => EvalAsync(Func("SQRT", Str("x"))));
     }
+
+    [Fact]
+    public async Task EmptyWrapperValuesAreNullsOfTheirNullableType()
+    {
+        Assert.Equal(false, await EvalAsync(Op("EQ", Param("Price"), new() { ExprDecimalValue = "" })));
+        Assert.Equal(true, await EvalAsync(Op("NE", Param("Price"), new() { ExprDecimalValue = "" })));
+        var (context, _) = Context();
+        CommonLinqExpression[] empty = [new() { ExprDecimalValue = "" }, new() { ExprCharValue = "" }, new() { ExprGuidValue = "" },
+            new() { ExprTimespanValue = "" }, new() { ExprDatetimeoffsetValue = "" }, new() { ExprDatetimeValue = "" }];
+        Type[] types = [typeof(decimal?), typeof(char?), typeof(Guid?), typeof(TimeSpan?), typeof(DateTimeOffset?), typeof(DateTime?)];
+        for (var i = 0; i < empty.Length; i++)
+        {
+            Assert.Equal(types[i], (await empty[i].BuildExpressionAsync(context, default))!.Type);
+        }
+    }
 }
