@@ -115,13 +115,13 @@ public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
     public virtual Expression BuildExprDatetimeoffset(string expr) => Expression.Constant(DateTimeOffset.Parse(expr));
     public virtual Expression BuildExprTimespan(string expr) => Expression.Constant(TimeSpan.Parse(expr));
     public virtual Expression BuildExprGuid(string expr) => Expression.Constant(Guid.Parse(expr));
-    public virtual Expression BuildExprCharValue(string? expr) => string.IsNullOrEmpty(expr) ? Expression.Constant(null, typeof(char?)) : Expression.Constant(expr[0]);
+    public virtual Expression BuildExprCharValue(string? expr) => string.IsNullOrEmpty(expr) ? Expression.Constant(null, typeof(char?)) : BuildExprChar(expr);
     public virtual Expression BuildExprChar(string expr) => Expression.Constant(expr[0]);
-    public virtual Expression BuildExprGuidValue(string? expr) => !string.IsNullOrEmpty(expr) ? Expression.Constant(Guid.Parse(expr)) : Expression.Constant(null, typeof(Guid?));
-    public virtual Expression BuildExprTimespanValue(string? expr) => !string.IsNullOrEmpty(expr) ? Expression.Constant(TimeSpan.Parse(expr)) : Expression.Constant(null, typeof(TimeSpan?));
-    public virtual Expression BuildExprDatetimeoffsetValue(string? expr) => !string.IsNullOrEmpty(expr) ? Expression.Constant(DateTimeOffset.Parse(expr)) : Expression.Constant(null, typeof(DateTimeOffset?));
-    public virtual Expression BuildExprDatetimeValue(string? expr) => !string.IsNullOrEmpty(expr) ? Expression.Constant(DateTime.Parse(expr)) : Expression.Constant(null, typeof(DateTime?));
-    public virtual Expression BuildExprDecimalValue(string? expr) => !string.IsNullOrEmpty(expr) ? Expression.Constant(decimal.Parse(expr)) : Expression.Constant(null, typeof(decimal?));
+    public virtual Expression BuildExprGuidValue(string? expr) => !string.IsNullOrEmpty(expr) ? BuildExprGuid(expr) : Expression.Constant(null, typeof(Guid?));
+    public virtual Expression BuildExprTimespanValue(string? expr) => !string.IsNullOrEmpty(expr) ? BuildExprTimespan(expr) : Expression.Constant(null, typeof(TimeSpan?));
+    public virtual Expression BuildExprDatetimeoffsetValue(string? expr) => !string.IsNullOrEmpty(expr) ? BuildExprDatetimeoffset(expr) : Expression.Constant(null, typeof(DateTimeOffset?));
+    public virtual Expression BuildExprDatetimeValue(string? expr) => !string.IsNullOrEmpty(expr) ? BuildExprDatetime(expr) : Expression.Constant(null, typeof(DateTime?));
+    public virtual Expression BuildExprDecimalValue(string? expr) => !string.IsNullOrEmpty(expr) ? BuildExprDecimal(expr) : Expression.Constant(null, typeof(decimal?));
     public virtual Expression BuildExprTyped<T>(T expr) where T : notnull => Expression.Constant(expr);
 
     public virtual async Task<Expression> BuildExpressionRuleAsync(ICommonLinqExpressionBuilderContext context, IHasCommonLinqExpressionCustomRule rule, CancellationToken cancellationToken)
