@@ -90,9 +90,8 @@ public sealed class CommonLinqExpression : AbstractCommonLinqExpression, IHasCom
                 $"Cann't build {operationRule.GetType().Name} there is no service to build this instance");
         }
 
-        // Custom rules run the same try-each-service loop. This block has no throw after it: if no
-        // service produces an expression, control falls through to the interface checks below and
-        // finally to the ValueCase switch, which may return null.
+        // Custom rules run the same try-each-service loop, and running out of services throws as
+        // in the other branches.
         if (value_ is IHasCommonLinqExpressionCustomRule customRule)
         {
             // Filtered against ICommonLinqExpressionCustomRuleBuilderService registrations, lazily as in
@@ -113,6 +112,9 @@ public sealed class CommonLinqExpression : AbstractCommonLinqExpression, IHasCom
                         srv.GetType().Name);
                 }
             }
+
+            throw new NotImplementedException(
+                $"Cann't build {customRule.GetType().Name} there is no service to build this instance");
         }
 
         // Conditional payloads go to the conditional rule builder services. As in the operation
@@ -247,7 +249,7 @@ public sealed class CommonLinqExpression : AbstractCommonLinqExpression, IHasCom
                 $"Cann't build {initObjectRule.GetType().Name} there is no service to build this instance");
         }
 
-        // The last marker interface. Unlike the custom-rule branch near the top, this one throws
+        // The last marker interface. Like the custom-rule branch near the top, this one throws
         // when no service succeeds, so a payload that reaches here and fails never gets to the
         // ValueCase switch.
         if (value_ is IHasCommonLinqExpressionCustomRuleAny customRuleAny)

@@ -14,13 +14,14 @@ public record CommonLinqQueryDatasetResult
     internal static Expression NullQueryable(Type elementType) =>
         Expression.Constant(null, typeof(IQueryable<>).MakeGenericType(elementType));
 
-    public required LambdaExpression CurrentExpression { get; set; }
+    // A new expression, set or copied in with `with`, drops the delegate compiled from the old one.
+    public required LambdaExpression CurrentExpression { get; set { field = value; _compiled = null; } }
     public required Expression ExpressionCurrentBody { get; set; }
     public required Type ElementType { get; set; }
     private Delegate? _compiled;
     /// <summary>
-    /// Compiles on first call and caches the delegate; concurrent first callers may each compile,
-    /// but all get the one stored delegate.
+    /// Compiles on first call and caches the delegate until CurrentExpression changes; concurrent
+    /// first callers may each compile, but all get the one stored delegate.
     /// </summary>
     public Delegate Compile() =>
         LazyInitializer.EnsureInitialized(ref _compiled, () => CurrentExpression.Compile());

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq.Expressions;
 using BuildingBlocks.CommonLinq.Abstractions;
 using BuildingBlocks.CommonLinq.Contracts;
 using BuildingBlocks.CommonLinq.Core.Services;
@@ -163,6 +164,13 @@ public class DatasetQueryTests
         Assert.Equal([2, 3, 4], await IdsAsync(request));
         request.DatasetOptions.OutputDatasetTransformResult = -1;
         Assert.Equal([1, 2, 3, 4, 5], await IdsAsync(request));
+
+        // A result compiles the expression it holds now, after a set or a copy with a new one.
+        var result = new CommonLinqQueryDatasetResult { CurrentExpression = Expression.Lambda(Expression.Constant(1)), ExpressionCurrentBody = Expression.Constant(1), ElementType = typeof(int) };
+        Assert.Equal(1, result.Compile().DynamicInvoke());
+        Assert.Equal(2, (result with { CurrentExpression = Expression.Lambda(Expression.Constant(2)) }).Compile().DynamicInvoke());
+        result.CurrentExpression = Expression.Lambda(Expression.Constant(3));
+        Assert.Equal(3, result.Compile().DynamicInvoke());
     }
 
     [Fact]

@@ -210,6 +210,6 @@ public class ExpressionTests
         var twice = await new NulledCommonLinqExpressionBuilder().BuildExpressionRuleAsync(context, new CommonLinqExpressionCustomRuleV1 { Op = "double", Value = "Age" }, default);
         Assert.Equal(60, Expression.Lambda(twice, x).Compile().DynamicInvoke(Ann));
         await Assert.ThrowsAsync<NotImplementedException>(() => new NulledCommonLinqExpressionBuilder().BuildExpressionRuleAsync(context, new CommonLinqExpressionCustomRuleV1 { Op = "other" }, default));
-        Assert.Null(await new CommonLinqExpression { ExprCustomRule = new() { Op = "other", Value = "Age" } }.BuildExpressionAsync(Context().Context, default));
+        await Assert.ThrowsAsync<NotImplementedException>(() => new CommonLinqExpression { ExprCustomRule = new() { Op = "other", Value = "Age" } }.BuildExpressionAsync(Context().Context, default));
     }
 }

@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Reflection.Emit;
 using BuildingBlocks.CommonLinq.Core.Services;
 
 namespace BuildingBlocks.CommonLinq.Tests;
@@ -18,10 +20,19 @@ public class TypeRegistryTests
         Assert.False(registry.TryResolveType("", out var empty));
         Assert.Equal(typeof(object), empty);
         Assert.False(registry.TryResolveType("No.Such.TypeAnywhere", out _));
+        // A type whose assembly loads after a failed lookup is found once it is there.
+        Assert.False(registry.TryResolveType("LateLoadedProbeRow", out _));
+        var late = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("LateLoadedProbe"), AssemblyBuilderAccess.Run)
+            .DefineDynamicModule("LateLoadedProbe").DefineType("LateLoadedProbeRow", TypeAttributes.Public).CreateType();
+        Assert.True(registry.TryResolveType("LateLoadedProbeRow", out var lateFound));
+        Assert.Same(late, lateFound);
 
         var type = await registry.GenerateTypeAsync(null, new() { ["Name"] = typeof(string), ["Count"] = typeof(int?) });
         Assert.Same(type, await registry.GenerateTypeAsync("other", new() { ["Name"] = typeof(string), ["Count"] = typeof(int?) }));
         Assert.Equal([("Name", typeof(string)), ("Count", typeof(int?))], type.GetProperties().Select(p => (p.Name, p.PropertyType)));
+        var derived = await registry.GenerateTypeAsync(null, new() { ["Name"] = typeof(string), ["Count"] = typeof(int?) }, typeof(RegistryProbeRow));
+        Assert.True(derived.IsSubclassOf(typeof(RegistryProbeRow)));
+        Assert.False(type.IsSubclassOf(typeof(RegistryProbeRow)));
 
         object Row(string name, int? count)
         {

@@ -21,7 +21,7 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
         string classDynamicModule = "MainModule",
         CancellationToken cancellationToken = default)
     {
-        var resolvedType = GetOrEmitRuntimeType(propsInfo.Select(f => (f.Key, f.Value)));
+        var resolvedType = GetOrEmitRuntimeType(propsInfo.Select(f => (f.Key, f.Value)), tInhiritFrom);
         return Task.FromResult(resolvedType);
     }
 
@@ -79,6 +79,9 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
 
             return null;
         });
+        // A miss is not kept, so the type is found once its assembly has loaded.
+        if (resoledType is null)
+            ResolvedClrTypes.TryRemove(new KeyValuePair<string, Type>(clrType, null!));
 
         return resoledType
             ?? throw new InvalidOperationException(
@@ -86,12 +89,12 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
                 "Use the full name (e.g. 'MyApp.Reports.SAARP001') or make sure its assembly is loaded.");
     }
 
-    protected static Type GetOrEmitRuntimeType(IEnumerable<(string PropertyName, Type PropertyType)> properties)
+    protected static Type GetOrEmitRuntimeType(IEnumerable<(string PropertyName, Type PropertyType)> properties, Type? baseType = null)
     {
         var shape = properties.ToList();
-        var key = string.Join("|", shape.Select(p => $"{p.PropertyName}:{p.PropertyType.FullName}"));
+        var key = baseType?.AssemblyQualifiedName + ">" + string.Join("|", shape.Select(p => $"{p.PropertyName}:{p.PropertyType.FullName}"));
 
-        return RuntimeTypes.GetOrAdd(key, _ => EmitRuntimeType(shape));
+        return RuntimeTypes.GetOrAdd(key, _ => EmitRuntimeType(shape, baseType));
     }
 
     private static ModuleBuilder CreateRuntimeTypesModule()
@@ -101,11 +104,12 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
         return assemblyBuilder.DefineDynamicModule("BuildingBlocks.CommonLinq.RuntimeTypes");
     }
 
-    private static Type EmitRuntimeType(IReadOnlyList<(string PropertyName, Type PropertyType)> properties)
+    private static Type EmitRuntimeType(IReadOnlyList<(string PropertyName, Type PropertyType)> properties, Type? baseType)
     {
         var runtimeType = RuntimeTypesModule.DefineType(
             $"RuntimeType{Interlocked.Increment(ref runtimeTypeCounter)}",
-            TypeAttributes.Public);
+            TypeAttributes.Public,
+            baseType);
 
         // Equals and GetHashCode compare every property's value, so two rows or keys of the same
         // shape and content are equal, as GroupBy, DistinctBy and Union need in memory.

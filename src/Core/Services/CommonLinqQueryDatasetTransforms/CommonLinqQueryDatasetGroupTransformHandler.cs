@@ -338,8 +338,8 @@ public class CommonLinqQueryDatasetGroupTransformHandler : AbstractCommonLinqQue
             }
         }
 
-        // When no overload fits the field type, the caller receives null and passes it to
-        // Expression.Call.
-        return null!;
+        // When no overload fits the field type (Sum or Average of a short, for example), the
+        // aggregate is refused by name.
+        throw new NotSupportedException($"Aggregate {name} has no overload for a {fieldType.Name} field.");
     }
 }
