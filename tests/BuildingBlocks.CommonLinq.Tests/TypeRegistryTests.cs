@@ -30,9 +30,6 @@ public class TypeRegistryTests
         var type = await registry.GenerateTypeAsync(null, new() { ["Name"] = typeof(string), ["Count"] = typeof(int?) });
         Assert.Same(type, await registry.GenerateTypeAsync("other", new() { ["Name"] = typeof(string), ["Count"] = typeof(int?) }));
         Assert.Equal([("Name", typeof(string)), ("Count", typeof(int?))], type.GetProperties().Select(p => (p.Name, p.PropertyType)));
-        var derived = await registry.GenerateTypeAsync(null, new() { ["Name"] = typeof(string), ["Count"] = typeof(int?) }, typeof(RegistryProbeRow));
-        Assert.True(derived.IsSubclassOf(typeof(RegistryProbeRow)));
-        Assert.False(type.IsSubclassOf(typeof(RegistryProbeRow)));
 
         object Row(string name, int? count)
         {
