@@ -13,9 +13,9 @@ public interface ICommonLinqExpressionBuilderContext
     IReadOnlyList<ParameterExpression> UsedParametersExpression { get; }
     Type RestrictTargetOutputType { get; }
     IDisposable PushParameter(ParameterExpression parameter);
-    bool TryGetSource(string v, out Expression parameter);
-    bool TryGetParameter(string v, out ParameterExpression parameter);
-    bool TryGetConstant(string v, out Expression constant);
+    bool TryGetSource(string name, out Expression parameter);
+    bool TryGetParameter(string name, out ParameterExpression parameter);
+    bool TryGetConstant(string name, out Expression constant);
     bool TryGetType(string typeName, out Type type);
     Task<Type> GenerateTypeAsync(string nameHint, IEnumerable<(string, Type)> fieldsTypes, CancellationToken cancellationToken);
 }

@@ -10,7 +10,7 @@ public interface ICommonLinqRuntimeTypeGenerator
     Task<Type> GenerateTypeAsync(
         string? nameHint,
         Dictionary<string, Type> propsInfo,
-        Type? tInhiritFrom = null,
+        Type? baseType = null,
         string assemblyDynamicName = "DynamicAssembly",
         string classDynamicName = "DynamicClass",
         string classDynamicModule = "MainModule",

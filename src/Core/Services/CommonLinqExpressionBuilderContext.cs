@@ -48,23 +48,23 @@ public class CommonLinqExpressionBuilderContext : ICommonLinqExpressionBuilderCo
     /// A matching parameter wins over a constant of the same name; constants are only consulted
     /// when no parameter matches.
     /// </summary>
-    public bool TryGetSource(string v, out Expression parameter) =>
-        TryGetParameter(v, out var p) ? (parameter = p) != null : TryGetConstant(v, out parameter);
+    public bool TryGetSource(string name, out Expression parameter) =>
+        TryGetParameter(name, out var p) ? (parameter = p) != null : TryGetConstant(name, out parameter);
 
-    public bool TryGetParameter(string v, out ParameterExpression parameter)
+    public bool TryGetParameter(string name, out ParameterExpression parameter)
     {
-        if (string.IsNullOrEmpty(v))
+        if (string.IsNullOrEmpty(name))
         {
             // An empty name means the innermost pushed parameter, else the first registered one;
             // with neither, First throws.
-            v = _scopedParameters.LastOrDefault()?.Name ?? _parametersExpression.First().Value.Name;
+            name = _scopedParameters.LastOrDefault()?.Name ?? _parametersExpression.First().Value.Name;
         }
 
         // Search from the end so the most recently pushed parameter shadows outer ones of the same
         // name and registered parameters.
         for (var i = _scopedParameters.Count - 1; i >= 0; i--)
         {
-            if (_scopedParameters[i].Name == v)
+            if (_scopedParameters[i].Name == name)
             {
                 parameter = _scopedParameters[i];
 
@@ -74,7 +74,7 @@ public class CommonLinqExpressionBuilderContext : ICommonLinqExpressionBuilderCo
 
         // Only registered parameters are recorded as used; scoped parameters found above never
         // are.
-        if (_parametersExpression.TryGetValue(v, out parameter!))
+        if (_parametersExpression.TryGetValue(name, out parameter!))
         {
             if (!_usedParametersExpression.Contains(parameter))
             {
@@ -87,9 +87,9 @@ public class CommonLinqExpressionBuilderContext : ICommonLinqExpressionBuilderCo
     }
 
 
-    public bool TryGetConstant(string v, out Expression constant)
+    public bool TryGetConstant(string name, out Expression constant)
     {
-        if (_constantsExpression.TryGetValue(v, out constant!))
+        if (_constantsExpression.TryGetValue(name, out constant!))
         {
             return true;
         }

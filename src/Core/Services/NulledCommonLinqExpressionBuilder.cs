@@ -65,26 +65,26 @@ public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
         //parameterAccess via args
         if (expr.Contains('.'))
         {
-            var ExprParamClrTypeParameterValues = exprSplitted.Skip(1).ToArray();
-            if (context.TryGetSource(exprParamName, out var ExprParamClrTypeSource))
+            var memberNames = exprSplitted.Skip(1).ToArray();
+            if (context.TryGetSource(exprParamName, out var source))
             {
                 //clr runtime type formated as $.<propertyName>
-                return ExprParamClrTypeParameterValues
-                    .Aggregate(ExprParamClrTypeSource, Expression.Property);
+                return memberNames
+                    .Aggregate(source, Expression.Property);
             }
 
             //static class access
-            Expression? ExprParamClrTypeSourceStaticClass = exprParamName.ToLower() switch
+            Expression? staticMember = exprParamName.ToLower() switch
             {
-                "datetime" => ExprParamClrTypeParameterValues[0].StaticProperty<DateTime>(),
-                "dateonly" => ExprParamClrTypeParameterValues[0].StaticProperty<DateOnly>(),
-                "datetimeoffset" => ExprParamClrTypeParameterValues[0].StaticProperty<DateTimeOffset>(),
-                "int" => ExprParamClrTypeParameterValues[0].StaticProperty<int>(),
-                "long" => ExprParamClrTypeParameterValues[0].StaticProperty<long>(),
-                "decimal" => ExprParamClrTypeParameterValues[0].StaticProperty<decimal>(),
-                "string" => ExprParamClrTypeParameterValues[0].StaticProperty<string>(),
-                "math" => ExprParamClrTypeParameterValues.Length == 1
-                ? ExprParamClrTypeParameterValues[0].ToLower() switch
+                "datetime" => memberNames[0].StaticProperty<DateTime>(),
+                "dateonly" => memberNames[0].StaticProperty<DateOnly>(),
+                "datetimeoffset" => memberNames[0].StaticProperty<DateTimeOffset>(),
+                "int" => memberNames[0].StaticProperty<int>(),
+                "long" => memberNames[0].StaticProperty<long>(),
+                "decimal" => memberNames[0].StaticProperty<decimal>(),
+                "string" => memberNames[0].StaticProperty<string>(),
+                "math" => memberNames.Length == 1
+                ? memberNames[0].ToLower() switch
                 {
                     "pi" => Expression.Constant(Math.PI),
                     "e" => Expression.Constant(Math.E),
@@ -94,17 +94,17 @@ public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
                 : null,
                 _ => null!
             };
-            if (ExprParamClrTypeSourceStaticClass is not null)
+            if (staticMember is not null)
             {
-                return ExprParamClrTypeParameterValues
-                   .Skip(1).Aggregate(ExprParamClrTypeSourceStaticClass, Expression.Property);
+                return memberNames
+                   .Skip(1).Aggregate(staticMember, Expression.Property);
             }
         }
         else
         {
-            if (context.TryGetSource(expr, out var ExprParamClrSource))
+            if (context.TryGetSource(expr, out var source))
             {
-                return ExprParamClrSource;
+                return source;
             }
         }
         throw new ArgumentNullException(nameof(expr), "not resolved expr: " + expr);
@@ -129,10 +129,10 @@ public class NulledCommonLinqExpressionBuilder : ICommonLinqExpressionBuilder
         var ruleBuilders = context.Services.GetServices<ICommonLinqExpressionCustomRuleBuilderService>().Where(f => f.CanBuildExpression(context, rule));
         foreach (var ruleBuilder in ruleBuilders)
         {
-            var exprBuilded = await ruleBuilder.BuildExpressionAsync(context, rule, cancellationToken).ConfigureAwait(false);
-            if (exprBuilded is not null)
+            var built = await ruleBuilder.BuildExpressionAsync(context, rule, cancellationToken).ConfigureAwait(false);
+            if (built is not null)
             {
-                return exprBuilded;
+                return built;
             }
         }
         switch (rule.Op)

@@ -15,13 +15,13 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
     public Task<Type> GenerateTypeAsync(
         string? nameHint,
         Dictionary<string, Type> propsInfo,
-        Type? tInhiritFrom = null,
+        Type? baseType = null,
         string assemblyDynamicName = "DynamicAssembly",
         string classDynamicName = "DynamicClass",
         string classDynamicModule = "MainModule",
         CancellationToken cancellationToken = default)
     {
-        var resolvedType = GetOrEmitRuntimeType(propsInfo.Select(f => (f.Key, f.Value)), tInhiritFrom);
+        var resolvedType = GetOrEmitRuntimeType(propsInfo.Select(f => (f.Key, f.Value)), baseType);
         return Task.FromResult(resolvedType);
     }
 
@@ -51,7 +51,7 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
             throw new ArgumentException("clrType can't be null or empty when isRunTime is false.", nameof(clrType));
         }
 
-        var resoledType = ResolvedClrTypes.GetOrAdd(clrType, name =>
+        var resolvedType = ResolvedClrTypes.GetOrAdd(clrType, name =>
         {
             var type = Type.GetType(name, throwOnError: false);
             if (type is not null)
@@ -80,10 +80,10 @@ public class NulledCommonLinqExpressionTypeRegistery : ICommonLinqTypeRegistery
             return null;
         });
         // A miss is not kept, so the type is found once its assembly has loaded.
-        if (resoledType is null)
+        if (resolvedType is null)
             ResolvedClrTypes.TryRemove(new KeyValuePair<string, Type>(clrType, null!));
 
-        return resoledType
+        return resolvedType
             ?? throw new InvalidOperationException(
                 "Type '" + clrType + "' could not be found in any loaded assembly. " +
                 "Use the full name (e.g. 'MyApp.Reports.SAARP001') or make sure its assembly is loaded.");
