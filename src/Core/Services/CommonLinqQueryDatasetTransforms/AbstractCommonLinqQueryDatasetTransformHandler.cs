@@ -42,13 +42,12 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
     /// </summary>
     protected static CommonLinqQueryDatasetResult CreateResult(ICommonLinqExpressionBuilderContext context, Expression currentBody, Type elementType)
     {
-        var repr = new CommonLinqQueryDatasetResult
+        return new CommonLinqQueryDatasetResult
         {
             CurrentExpression = Expression.Lambda(currentBody, context.UsedParametersExpression),
             ElementType = elementType,
             ExpressionCurrentBody = currentBody,
         };
-        return repr;
     }
 
     /// <summary>
@@ -59,7 +58,7 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
     protected static async Task<(Expression? lambda, Type[] lambdaTypeArgs)> GetOrConvertToLambdaExpressionAsync(CommonLinqExpression commonLinqExpr, ICommonLinqExpressionBuilderContext context, Expression currentBody, Func<Type, Type>? convert = default, CancellationToken cancellationToken = default)
     {
         Expression? lambdaExpression = default;
-        Type[] reprs = [];
+        Type[] lambdaTypeArgs = [];
         ParameterExpression? wrappedParameter = default;
         switch (commonLinqExpr.ValueCase)
         {
@@ -79,7 +78,7 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
                 {
                     // The pushed parameter is popped when this block ends, so it is visible only
                     // while the lambda body is built.
-                    using var disposeable = context.PushParameter(wrappedParameter);
+                    using var parameterScope = context.PushParameter(wrappedParameter);
                     lambda = (LambdaExpression)await commonLinqExpr.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
                 }
                 else
@@ -91,14 +90,14 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
                 // selector becomes object.
                 if (convert is not null)
                 {
-                    var convetType = convert.Invoke(lambda.ReturnType);
-                    if (convetType != lambda.ReturnType)
+                    var convertType = convert.Invoke(lambda.ReturnType);
+                    if (convertType != lambda.ReturnType)
                     {
-                        var expr = Expression.Convert(lambda.Body, convetType);
+                        var expr = Expression.Convert(lambda.Body, convertType);
                         lambda = Expression.Lambda(expr, lambda.Parameters);
                     }
                 }
-                reprs = [lambda.Type, lambda.ReturnType];
+                lambdaTypeArgs = [lambda.Type, lambda.ReturnType];
                 lambdaExpression = lambda;
                 break;
             case CommonLinqExpression.ValueOneofCase.ExprCustomRule:
@@ -112,14 +111,14 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
                         if (resultExpr is LambdaExpression lambdaExp)
                         {
                             lambdaExpression = lambdaExp;
-                            reprs = [lambdaExp.Type, lambdaExp.ReturnType];
+                            lambdaTypeArgs = [lambdaExp.Type, lambdaExp.ReturnType];
                         }
                         else if (resultExpr.Type.IsGenericType && resultExpr.Type.GetGenericTypeDefinition() == typeof(Expression<>))
                         {
                             var funcExpr = resultExpr.Type.GenericTypeArguments[0];
                             if (funcExpr.IsGenericType && funcExpr.Name.StartsWith("Func"))
                             {
-                                reprs = funcExpr.GenericTypeArguments;
+                                lambdaTypeArgs = funcExpr.GenericTypeArguments;
                                 lambdaExpression = resultExpr;
                             }
                         }
@@ -142,17 +141,17 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
                 var resultExpr = await commonLinqExpr.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
                 if (convert is not null)
                 {
-                    var convetType = convert.Invoke(resultExpr.Type);
-                    if (convetType != resultExpr.Type)
+                    var convertType = convert.Invoke(resultExpr.Type);
+                    if (convertType != resultExpr.Type)
                     {
-                        resultExpr = Expression.Convert(resultExpr, convetType);
+                        resultExpr = Expression.Convert(resultExpr, convertType);
                     }
                 }
-                reprs = [currentBody.Type.GetGenericArguments()[0], resultExpr.Type];
+                lambdaTypeArgs = [currentBody.Type.GetGenericArguments()[0], resultExpr.Type];
                 lambdaExpression = Expression.Lambda(resultExpr, wrappedParameter);
             }
         }
 
-        return (lambdaExpression, reprs);
+        return (lambdaExpression, lambdaTypeArgs);
     }
 }

@@ -24,8 +24,8 @@ public class CommonLinqQueryDatasetFilterTransformHandler : AbstractCommonLinqQu
     {
         var elementType = GetElementType(currentExpression);
         // No conversion is requested, so the predicate must already return bool for Where.
-        var (builded, _) = await GetOrConvertToLambdaExpressionAsync(transformDefinition.Filter, context, currentExpression.ExpressionCurrentBody, default, cancellationToken).ConfigureAwait(false);
-        if (builded is null)
+        var (predicate, _) = await GetOrConvertToLambdaExpressionAsync(transformDefinition.Filter, context, currentExpression.ExpressionCurrentBody, default, cancellationToken).ConfigureAwait(false);
+        if (predicate is null)
         {
             throw new InvalidOperationException("Failed to build member expression");
         }
@@ -34,7 +34,7 @@ public class CommonLinqQueryDatasetFilterTransformHandler : AbstractCommonLinqQu
             "Where",
             [elementType],
             currentExpression.ExpressionCurrentBody,
-            builded);
+            predicate);
 
         // Where keeps the element type, so the incoming element type is passed through unchanged.
         return CreateResult(context, callExpression, currentExpression.ElementType);

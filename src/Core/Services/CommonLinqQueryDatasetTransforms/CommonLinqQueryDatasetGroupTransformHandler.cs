@@ -29,9 +29,9 @@ public class CommonLinqQueryDatasetGroupTransformHandler : AbstractCommonLinqQue
 
         // One entry per key, in the order declared. Keys are built against the row parameter "gk",
         // which stays pushed until the method returns.
-        var keys = new (Expression Expression, string Alias)[int.Max(group.Keys.Count, 0)];
+        var keys = new (Expression Expression, string Alias)[group.Keys.Count];
         var parameter = Expression.Parameter(elementType, "gk");
-        using var __parameter = context.PushParameter(parameter);
+        using var parameterScope = context.PushParameter(parameter);
         for (var i = 0; i < group.Keys.Count; i++)
         {
             var gKey = group.Keys[i];
@@ -55,7 +55,6 @@ public class CommonLinqQueryDatasetGroupTransformHandler : AbstractCommonLinqQue
         }
         else
         {
-            var keyMembers = keys.Select(k => k.Expression).ToList();
             // With several keys, the key object must have a writable property named after each
             // alias. A named type has to be registered with the context, otherwise resolution
             // fails.
@@ -83,7 +82,7 @@ public class CommonLinqQueryDatasetGroupTransformHandler : AbstractCommonLinqQue
 
             keyExpression = Expression.MemberInit(
                 Expression.New(keyType),
-                keys.Select((k, sp) => (MemberBinding)Expression.Bind(keyType.GetProperty(k.Alias)!, keyMembers[sp])));
+                keys.Select(k => Expression.Bind(keyType.GetProperty(k.Alias)!, k.Expression)));
         }
 
         var grouped = Expression.Call(
@@ -97,14 +96,14 @@ public class CommonLinqQueryDatasetGroupTransformHandler : AbstractCommonLinqQue
         // Aggregates use Enumerable calls on it, not Queryable.
         var groupingType = typeof(IGrouping<,>).MakeGenericType(keyType, elementType);
         var groupParameter = Expression.Parameter(groupingType, "g");
-        using var __groupParameter = context.PushParameter(groupParameter);
+        using var groupParameterScope = context.PushParameter(groupParameter);
 
-        var aggregates = new (Expression Expression, string Alias)[int.Max(group.Aggregates.Count, 0)];
+        var aggregates = new (Expression Expression, string Alias)[group.Aggregates.Count];
         for (var i = 0; i < group.Aggregates.Count; i++)
         {
-            var gKey = group.Aggregates[i];
-            aggregates[i] = (await BuildAggregateAsync(gKey, context, elementType, groupParameter, cancellationToken)
-                .ConfigureAwait(false), gKey.As);
+            var aggregate = group.Aggregates[i];
+            aggregates[i] = (await BuildAggregateAsync(aggregate, context, elementType, groupParameter, cancellationToken)
+                .ConfigureAwait(false), aggregate.As);
         }
 
         Type rowType;

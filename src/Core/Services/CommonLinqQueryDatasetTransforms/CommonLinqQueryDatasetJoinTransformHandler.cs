@@ -33,7 +33,7 @@ public class CommonLinqQueryDatasetJoinTransformHandler : AbstractCommonLinqQuer
         // The left parameter stays pushed while the left key is built, and the right parameter is
         // pushed over it while the right key is built, so a bare field name in each key resolves
         // against its own side.
-        using var _ = context.PushParameter(leftParameter);
+        using var leftParameterScope = context.PushParameter(leftParameter);
 
         var leftKeyExpression = await join.Left.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
         var leftKey = Expression.Lambda(leftKeyExpression, leftParameter);
@@ -85,7 +85,7 @@ public class CommonLinqQueryDatasetJoinTransformHandler : AbstractCommonLinqQuer
                 cancellationToken).ConfigureAwait(false);
 
             var rightsParameter = Expression.Parameter(rightsType, "rs");
-            using var __ = context.PushParameter(rightsParameter);
+            using var rightsParameterScope = context.PushParameter(rightsParameter);
 
             var pairSelector = Expression.Lambda(
                 Expression.MemberInit(

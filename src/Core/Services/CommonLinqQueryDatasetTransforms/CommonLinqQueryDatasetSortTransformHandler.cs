@@ -40,7 +40,7 @@ public class CommonLinqQueryDatasetSortTransformHandler : AbstractCommonLinqQuer
                 ? new CommonLinqExpression { ExprParam = field.Field }
                 : field.Expr;
 
-            var lambda = await keyDefinition.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
+            var key = await keyDefinition.BuildExpressionAsync(context, cancellationToken).ConfigureAwait(false);
 
             // The first key must start the ordering with OrderBy. Later keys use ThenBy so the
             // earlier order is kept. Using OrderBy again would discard the earlier ordering.
@@ -48,12 +48,12 @@ public class CommonLinqQueryDatasetSortTransformHandler : AbstractCommonLinqQuer
                 ? (field.Descending ? nameof(Queryable.OrderByDescending) : nameof(Queryable.OrderBy))
                 : (field.Descending ? nameof(Queryable.ThenByDescending) : nameof(Queryable.ThenBy));
 
-            var keyLambda = System.Linq.Expressions.Expression.Lambda(lambda, parameter);
+            var keyLambda = System.Linq.Expressions.Expression.Lambda(key, parameter);
 
             currentBody = System.Linq.Expressions.Expression.Call(
                 typeof(Queryable),
                 methodName,
-                new[] { elementType, lambda.Type },
+                new[] { elementType, key.Type },
                 currentBody,
                 System.Linq.Expressions.Expression.Quote(keyLambda));
         }
