@@ -329,14 +329,13 @@ namespace BuildingBlocks.CommonLinq.Core.Services
             // expression gets a Convert node, so each item in the result has exactly
             // targetMergeType. Expression.Convert throws when no conversion exists between the two
             // types.
-            var expreisonsToPrepare = expressions.Select(f =>
+            var preparedExpressions = expressions.Select(f =>
             {
                 if (f.Type == targetMergeType)
                     return f;
-                var converted = Expression.Convert(f, targetMergeType);
-                return (Expression)converted;
+                return Expression.Convert(f, targetMergeType);
             }).ToList();
-            return (expreisonsToPrepare, declaredValue);
+            return (preparedExpressions, declaredValue);
         }
 
         /// <summary>

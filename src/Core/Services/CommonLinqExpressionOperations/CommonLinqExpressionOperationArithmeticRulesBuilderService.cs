@@ -50,12 +50,7 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqExpressionOperations
 			// throw below.
 			if (exprRules.All(e => SupportedArithmeticRuleOps.NumberTypes.Contains(e.Type)))
 			{
-				(List<Expression> , Expression ) rulesCore
-					=PrepareFormMath(exprRules,context.RestrictTargetOutputType);
-
-				exprRules = rulesCore.Item1;
-
-				Expression zero = rulesCore.Item2;
+				(exprRules, var zero) = PrepareFormMath(exprRules, context.RestrictTargetOutputType);
 
 				Expression first = exprRules.First();
 				// Operators fold left to right, so "-" over [10, 3, 2] gives (10 - 3) - 2 = 5; +,

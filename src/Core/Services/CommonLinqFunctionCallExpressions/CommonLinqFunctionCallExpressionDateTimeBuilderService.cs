@@ -45,13 +45,11 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqFunctionCallExpressi
 
 			// Which overload is picked depends on the built argument types; for example
 			// DAYSINMONTH(2024, 2) needs two int arguments.
-			Expression result = BuildStaticCall(
+			return BuildStaticCall(
 				typeof(DateTime),
 				functionCallMethodName,
 				funcArgsExprs)
 				?? throw NoOverloadException(args.Func, funcArgsExprs);
-
-			return result;
 		}
 	}
 }

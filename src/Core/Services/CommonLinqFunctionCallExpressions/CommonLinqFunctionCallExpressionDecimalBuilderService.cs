@@ -60,12 +60,10 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqFunctionCallExpressi
 
 			// Only static decimal methods are tried; arguments of another numeric type find no
 			// overload and throw instead of being converted.
-			Expression result = BuildStaticCall(
+			return BuildStaticCall(
 				typeof(decimal),
                 functionCallMethodName,
 				funcArgsExprs) ?? throw NoOverloadException(args.Func, funcArgsExprs);
-
-			return result;
 		}
 	}
 }

@@ -86,13 +86,11 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqFunctionCallExpressi
 
 			// The overload is chosen from argument types, so ABS over an int argument calls
 			// Math.Abs(int) and its result stays int.
-			Expression result = BuildStaticCall(
+			return BuildStaticCall(
 				typeof(Math),
 				functionCallMethodName,
 				funcArgsExprs)
 				?? throw NoOverloadException(args.Func, funcArgsExprs);
-
-			return result;
 		}
 	}
 }

@@ -66,7 +66,7 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqFunctionCallExpressi
 
 			// A static method such as Concat or IsNullOrEmpty is tried first; an instance method
 			// such as Trim or Contains is used only when no static overload fits.
-			Expression result = BuildStaticCall(
+			return BuildStaticCall(
 				typeof(string),
                 functionCallMethodName,
 				funcArgsExprs) ??
@@ -75,8 +75,6 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqFunctionCallExpressi
 					functionCallMethodName,
 					funcArgsExprs)
 				?? throw NoOverloadException(args.Func, funcArgsExprs);
-
-			return result;
 		}
 	}
 }

@@ -78,13 +78,11 @@ public class CommonLinqMethodCallAggSQLExpressionBuilderService : AbstractCommon
 
         // Name matching is case-insensitive and may return several overloads. An op with no
         // matching method gives an empty set, and BuildBestCall then finds nothing.
-        var func = EfFunction(op);
+        var candidates = EfFunction(op);
 
         // If no overload accepts the prepared double? sequence, the build fails here instead of at
         // query execution.
-        var call = BuildBestCall(func, [source], null) ?? throw NoOverloadException(args.Method, [source]);
-
-        return call;
+        return BuildBestCall(candidates, [source], null) ?? throw NoOverloadException(args.Method, [source]);
     }
 
     /// <summary>
