@@ -45,8 +45,8 @@ public class NulledCommonLinqDatasetBuilderService(IServiceProvider sp, ILogger<
             }
             else
             {
-                if (argRequest.Value.TryUnpackMessageByType(argType, out var argProtoBuffMessage))
-                    argsExpression.Add(argRequest.Key, Expression.Constant(argProtoBuffMessage, argType));
+                if (argRequest.Value.TryUnpackMessageByType(argType, out var argMessage))
+                    argsExpression.Add(argRequest.Key, Expression.Constant(argMessage, argType));
             }
         }
 

@@ -53,7 +53,7 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqInitObjectExpression
 			}
 			else
 			{
-				type = context.TryGetType(args.ClrType, out Type _t) ? _t :
+				type = context.TryGetType(args.ClrType, out Type clrType) ? clrType :
 					throw new System.IO.InvalidDataException($"Type not found {args.ClrType}");
 			}
 

@@ -11,7 +11,7 @@ namespace BuildingBlocks.CommonLinq.Core.Services.CommonLinqLambdaExpressions;
 /// user-defined functions.
 /// <para>
 /// The lambda parameters must already be registered in
-/// <see cref="ICommonLinqExpressionBuilderContext.EnterLambdaScope"/> by the
+/// <see cref="ICommonLinqExpressionBuilderContext.PushParameter"/> by the
 /// enclosing method-call op; a parameter that is not registered in the
 /// current scope fails fast.
 /// </para>

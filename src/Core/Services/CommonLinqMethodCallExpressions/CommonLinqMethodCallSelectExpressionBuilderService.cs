@@ -30,15 +30,15 @@ public class CommonLinqMethodCallSelectExpressionBuilderService : AbstractCommon
 
         // The selector lambda is always read from argument slot 0, with the element type as its
         // one parameter. SELECT has no argument-free form here.
-        var predicate = await BuildLambdaArgumentAsync(context, args, [elementType], 0, cancellationToken).ConfigureAwait(false);
+        var selector = await BuildLambdaArgumentAsync(context, args, [elementType], 0, cancellationToken).ConfigureAwait(false);
 
         // The output type comes from the lambda body. For example, x => x.Age over a row with an
         // int Age gives Select<TRow, int>.
-        var outType = predicate.ReturnType;
+        var outType = selector.ReturnType;
 
         // the lambda arrives wrapped in Expression.Quote for remote Queryable providers
         return Expression.Call(
             GetMethodsType(queryable), "Select", [elementType, outType],
-            target, PrepareLambdaArgument(predicate, queryable));
+            target, PrepareLambdaArgument(selector, queryable));
     }
 }
