@@ -110,19 +110,19 @@ public static class CommonLinqQueryDatasetDefinitionExtensions
     /// The null-forgiving operator only silences the warning; a holder with neither a field nor an
     /// expression still returns null.
     /// </summary>
-    public static CommonLinqExpression GetRequiredCommonLinqExpression(this ICommonLinqHasFieldOrExpr o) => o.GetCommonLinqExpression()!;
+    public static CommonLinqExpression GetRequiredCommonLinqExpression(this ICommonLinqHasFieldOrExpr holder) => holder.GetCommonLinqExpression()!;
     /// <summary>
     /// A field is wrapped as a parameter expression, while an expression is returned unchanged.
     /// </summary>
-    public static CommonLinqExpression? GetCommonLinqExpression(this ICommonLinqHasFieldOrExpr o) => o.FieldTrueExprFalseNoneNull() switch
+    public static CommonLinqExpression? GetCommonLinqExpression(this ICommonLinqHasFieldOrExpr holder) => holder.FieldTrueExprFalseNoneNull() switch
     {
-        true => new CommonLinqExpression { ExprParam = o.Field },
-        false => o.Expr,
+        true => new CommonLinqExpression { ExprParam = holder.Field },
+        false => holder.Expr,
         _ => null
     };
     /// <summary>
     /// Builds the field or the expression the holder carries.
     /// </summary>
-    public static Task<Expression?> BuildExpressionAsync(this ICommonLinqHasFieldOrExpr o, ICommonLinqExpressionBuilderContext context, CancellationToken cancellationToken)
-        => o.GetRequiredCommonLinqExpression().BuildExpressionAsync(context, cancellationToken);
+    public static Task<Expression?> BuildExpressionAsync(this ICommonLinqHasFieldOrExpr holder, ICommonLinqExpressionBuilderContext context, CancellationToken cancellationToken)
+        => holder.GetRequiredCommonLinqExpression().BuildExpressionAsync(context, cancellationToken);
 }

@@ -115,10 +115,10 @@ public abstract class AbstractCommonLinqQueryDatasetTransformHandler : ICommonLi
                         }
                         else if (resultExpr.Type.IsGenericType && resultExpr.Type.GetGenericTypeDefinition() == typeof(Expression<>))
                         {
-                            var funcExpr = resultExpr.Type.GenericTypeArguments[0];
-                            if (funcExpr.IsGenericType && funcExpr.Name.StartsWith("Func"))
+                            var funcType = resultExpr.Type.GenericTypeArguments[0];
+                            if (funcType.IsGenericType && funcType.Name.StartsWith("Func"))
                             {
-                                lambdaTypeArgs = funcExpr.GenericTypeArguments;
+                                lambdaTypeArgs = funcType.GenericTypeArguments;
                                 lambdaExpression = resultExpr;
                             }
                         }
